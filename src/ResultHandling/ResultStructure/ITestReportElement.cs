@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace TALTALOR.Common.ResultHandling
+{
+    public interface ITestReportElement
+    {
+        List<string> GetTestReportParameterNames();
+    }
+}

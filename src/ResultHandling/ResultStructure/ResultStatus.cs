@@ -1,0 +1,8 @@
+namespace TALTALOR.Common.ResultHandling
+{
+    public enum ResultStatus
+    {
+        Pass = 0,
+        Failed = 1
+    }
+}
