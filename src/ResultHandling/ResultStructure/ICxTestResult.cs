@@ -1,4 +1,3 @@
-using Cimetrix.Library.String;
 using Cimetrix.Value;
 using System.Collections.Generic;
 using System.Reflection;

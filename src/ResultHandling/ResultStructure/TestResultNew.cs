@@ -1,9 +1,10 @@
-using Cimetrix.Library.String;
 using Cimetrix.Value;
+using TALTALOR.Common.Base;
 using TALTALOR.Common.Logging;
 using TALTALOR.RecipeManager.RecipeRepository;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 
@@ -29,7 +30,7 @@ namespace TALTALOR.Common.ResultHandling
 
         public void AddValueByDataType(IResultInterface.DataType type, object value)
         {
-            if (value.GetType().Name != IResultInterface.DataTypeEnum.GetTypeName(type))
+            if (!value.GetType().Name.StartsWith(IResultInterface.DataTypeEnum.GetTypeName(type), StringComparison.OrdinalIgnoreCase))
             {
                 Log.WriteIfEnabled(LogCategory.ERROR, "TestResult", "Type check failed. Parameter name is" + type.ToString() + ", Value type is " +
                     value.GetType().Name + ", Parameter type is" + IResultInterface.DataTypeEnum.GetTypeName(type));
@@ -58,8 +59,36 @@ namespace TALTALOR.Common.ResultHandling
             mEndType = type;
         }
 
+        /// <summary>
+        /// One CxFilmTestResult per completed point: the values at the point's index in each data type's list.
+        /// </summary>
+        public CxTestResultCollection GetResultCollection()
+        {
+            List<CxTestResult> results = new List<CxTestResult>();
+            for (int i = 0; i < Result[mEndType.ToString()].Count; i++)
+            {
+                ResultClass point = new ResultClass();
+                foreach (KeyValuePair<string, List<ResultClass>> pair in Result)
+                {
+                    PropertyInfo property = typeof(ResultClass).GetProperty(pair.Key);
+                    property.SetValue(point, property.GetValue(pair.Value[i]), null);
+                }
+                results.Add(new CxFilmTestResult(point));
+            }
+            return new CxTestResultCollection(results);
+        }
+
         public void SaveTotalReportToCSV()
         {
+            TestReport report = new TestReport
+            {
+                ResultCollection = GetResultCollection(),
+                WaveLength = new List<double>(),
+                N = new List<double>(),
+                K = new List<double>()
+            };
+            Directory.CreateDirectory(Global.FilmResultDirectory);
+            File.WriteAllText(Global.FilmResultDirectory + DateTime.Now.ToString(Global.DateStringFormat) + ".csv", report.ToCsv());
         }
         private void ResultCompletion(int listCount)
         {

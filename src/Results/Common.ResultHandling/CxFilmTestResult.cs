@@ -1,5 +1,4 @@
 using Cimetrix.Value;
-using TALTALOR.Common.RecipeModuleResults.ExternalResults;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
@@ -115,6 +114,58 @@ namespace TALTALOR.Common.ResultHandling
             // extra
             WSSystemCordX = result.WSSystemX;
             WSSystemCordY = result.WSSystemY;
+        }
+
+        public CxFilmTestResult(ResultClass result)
+        {
+            Sequence = result.Sequence;
+
+            MeanX = result.WaferCordX;
+            MeanY = result.WaferCordY;
+            WSSystemCordX = result.WSSystemCordX;
+            WSSystemCordY = result.WSSystemCordY;
+            R = result.WaferStageR;
+            WSSystemCordRz = result.WaferStageRz;
+            Z = result.WaferStageZ;
+
+            ZFS = result.FS;
+
+            MSE = result.MSE;
+            GOF = result.GOF;
+            Intensity = result.Intensity;
+
+            FieldAlignment = result.FieldAlignment;
+            AlignmentScore = result.AlignmentScore;
+
+            RecipeName = result.RecipeName;
+            RecipeType = result.RecipeType;
+            Time = result.Time;
+            Message = result.Message;
+            Temperature = result.ChamberTemperature;
+
+            PixXDifference = result.PixXDifference;
+            PixYDifference = result.PixYDifference;
+            CordXDifference = result.CordXDifference;
+            CordYDifference = result.CordYDifference;
+
+            BeforeAutoFocusFS = result.BeforAutoFousFS;
+            BeforeAutoFocusZ = result.BeforAutoFousZ;
+            AfterAutoFocusFS = result.AfterAutoFousFS;
+            AfterAutoFocusZ = result.AfterAutoFousZ;
+
+            LayerCount = result.Layer;
+            foreach (var item in result.Thickness)
+            {
+                SetThickness(item.Key, item.Value);
+            }
+            foreach (var item in result.OCD)
+            {
+                AdditionalParameters.Add(item.Key, item.Value);
+            }
+            AdditionalParameters.Add("SETemperature", result.SETemperature);
+
+            NParametersDic = result.N;
+            KParametersDic = result.K;
         }
         public void SetThickness(int index, double value, bool updateAdditionalParameters = true)
         {

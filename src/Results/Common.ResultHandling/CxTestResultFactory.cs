@@ -4,13 +4,7 @@ using System.Linq;
 using System.Reflection;
 using Cimetrix.Value;
 using TALTALOR.Common.Base;
-using TALTALOR.Common.FileNaming.CSVFile;
-using TALTALOR.Common.FileNaming.Excel;
-using TALTALOR.Common.RecipeModuleResults;
-using TALTALOR.Common.RecipeModuleResults.ExternalResults;
 using TALTALOR.RecipeManager.RecipeRepository;
-using OutputInformation = TALTALOR.Common.RecipeModuleResults.ExternalResults.OutputInformation;
-using TestResult = TALTALOR.Common.RecipeModuleResults.TestResult;
 
 namespace TALTALOR.Common.ResultHandling
 {

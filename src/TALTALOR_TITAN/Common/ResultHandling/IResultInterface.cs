@@ -1,11 +1,13 @@
+using Cimetrix.CimControlFramework.Configuration;
+using Cimetrix.Library;
+using Cimetrix.Value;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using TALTALOR.Common.Base;
 using TALTALOR.RecipeManager.RecipeRepository.Stress;
 using TALTALOR.Common.Logging;
-using LogItem = Cimetrix.Utilities.LogItem;
-using LogLevel = Cimetrix.Utilities.LogLevel;
 
 namespace TALTALOR.Common.ResultHandling
 {
@@ -49,6 +51,68 @@ namespace TALTALOR.Common.ResultHandling
                 return;
 
             ResultRowData.AddValueByDataType(type, value);
+        }
+
+        public void ReadResultConfiguration()
+        {
+            mProcessMode = ServiceLocator<IConfigurationClientService, ConfigurationClientService>.Service.GetParameterValue<ProcessMode>("ECS.WS.Result.ProcessMode", ProcessMode.Unpatterned_Mapping);
+            mIsUnpatterned = mProcessMode == ProcessMode.Unpatterned_Mapping;
+            mCycleTimes = ServiceLocator<IConfigurationClientService, ConfigurationClientService>.Service.GetParameterValue<int>("ECS.WS.Result.CycleTimes", 1);
+            mCellCount = ServiceLocator<IConfigurationClientService, ConfigurationClientService>.Service.GetParameterValue<int>("ECS.WS.Result.CellCount", 1);
+            mPointCount = ServiceLocator<IConfigurationClientService, ConfigurationClientService>.Service.GetParameterValue<int>("ECS.WS.Result.PointCount", 1);
+            mRepeatTimes = ServiceLocator<IConfigurationClientService, ConfigurationClientService>.Service.GetParameterValue<int>("ECS.WS.Result.RepeatTimes", 1);
+
+            mAllPointLength = mCycleTimes * mPointCount * mRepeatTimes;
+            if (!mIsUnpatterned)
+                mAllPointLength *= mCellCount;
+
+            ResultRowData = new TestResultNew();
+            SetSequence();
+        }
+
+        public void SaveTotalReportToCSV()
+        {
+            ResultRowData.SaveTotalReportToCSV();
+        }
+
+        public void SendSinglePointReportToUI()
+        {
+            CxTestResult lastPoint = ResultRowData.GetResultCollection().LastOrDefault();
+            if (lastPoint != null)
+                Global.DVMap["SinglePointResult"].Value = new LValue(new[] { lastPoint.GetCxParameterNames(), lastPoint.GetCxParameterValues() });
+        }
+
+        public void SendTotalReportToUI()
+        {
+            Global.DVMap["TotalResult"].Value = ResultRowData.GetResultCollection().GetCxValue();
+        }
+
+        public void SendSinglePointReportToHost()
+        {
+            CxTestResultCollection collection = ResultRowData.GetResultCollection();
+            Global.DVMap["SinglePointReport"].Value = GetHostReport(new CxTestResultCollection(collection.Skip(collection.Count - 1).ToList()));
+        }
+
+        public void SendTotalReportToHost()
+        {
+            Global.DVMap["TotalReport"].Value = GetHostReport(ResultRowData.GetResultCollection());
+        }
+
+        private LValue GetHostReport(CxTestResultCollection collection)
+        {
+            List<CxFilmTestResult> points = collection.Cast<CxFilmTestResult>().ToList();
+            int layerCount = points.Select(x => x.LayerCount.Value).DefaultIfEmpty(0).Max();
+
+            List<string> thicknessNames = new List<string>();
+            List<List<double>> thicknessValues = new List<List<double>>();
+            for (int i = 0; i < layerCount; i++)
+            {
+                thicknessNames.Add("T" + (i + 1));
+                thicknessValues.Add(points.Select(x => x.Thickness[i]).ToList());
+            }
+
+            MachineSeries series = ServiceLocator<IConfigurationClientService, ConfigurationClientService>.Service.GetParameterValue<MachineSeries>("System.MachineSeries", MachineSeries.CL);
+            return new HostReport(collection).ToReport(thicknessNames, thicknessValues, series);
         }
 
         public static class DataTypeEnum

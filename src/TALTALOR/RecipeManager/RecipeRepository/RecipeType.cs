@@ -1,0 +1,9 @@
+namespace TALTALOR.RecipeManager.RecipeRepository
+{
+    public enum RecipeType
+    {
+        Film,
+        Bow,
+        Stress
+    }
+}

@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TALTALOR.Common.ResultHandling;
+using TALTALOR.RecipeManager.RecipeRepository;
+using Xunit;
+
+namespace ResultHandling.Tests
+{
+    public class TestReportTests : TestSupport
+    {
+        private static TestReport NewReport()
+        {
+            var report = new TestReport
+            {
+                RecipeName = "RCP1",
+                Status = ResultStatus.Failed,
+                RecipeType = RecipeType.Film,
+                WaferID = "W01",
+                WaveLength = new List<double>(),
+                N = new List<double>(),
+                K = new List<double>(),
+                ResultCollection = new CxTestResultCollection(new List<CxTestResult>
+                {
+                    FilmPoint("1—1", 1, 0.5, 0.91, 1000, 250),
+                    FilmPoint("2—1", 3, 0.7, 0.93, 1100, 260)
+                })
+            };
+            report.SetStartDateTime(new DateTime(2026, 12, 11, 8, 30, 0));
+            report.SetEndDateTime(new DateTime(2026, 12, 11, 8, 31, 30));
+            return report;
+        }
+
+        [Fact]
+        public void ToCsv_WritesHeaderLinesResultRowsAndStatistics()
+        {
+            var lines = NewReport().ToCsv().Split(Environment.NewLine);
+
+            Assert.StartsWith("Company:,,WaferDiameter:,,RcpName:,RCP1,Status:,Failed", lines[0]);
+            Assert.Equal("Type:,Film,WaferID:,W01,LotID:,,Sigma (Å):,", lines[1]);
+            Assert.StartsWith("Date:,2026-12-11,TimeElapsed (s):,90,Start:,2026-12-11 08:30:00", lines[2]);
+            Assert.StartsWith("TestPoint:", lines[3]);
+            Assert.StartsWith("Seq,X(mm),Y(mm),R(mm),Z(mm),Fls-Z,Recipe type,Recipe,NGOF,MSE,Layer,", lines[4]);
+            Assert.StartsWith("1—1,1,11,", lines[5]);
+            Assert.StartsWith("2—1,3,13,", lines[6]);
+            Assert.Equal("", lines[7]);
+
+            // The statistics rows leave out the Seq column: their first value is X(mm)'s.
+            var labels = lines.Skip(8).Take(7).Select(x => x.Split(',')[0]);
+            var xColumn = lines.Skip(8).Take(7).Select(x => double.Parse(x.Split(',')[1])).ToList();
+            Assert.Equal(new[] { "MAX", "MIN", "AVERAGE", "Standard Deviation", "Range", "Uniformity", "%Std" }, labels);
+            Assert.Equal(new[] { 3, 1, 2, Math.Sqrt(2), 2, 0.5, Math.Sqrt(2) / 2 }, xColumn, new DoubleComparer());
+        }
+
+        [Fact]
+        public void ToCsv_ForKMSyvotix_AddsMaxLayer()
+        {
+            Configure("System.Customer=KM_SYVOTIX");
+
+            var lines = NewReport().ToCsv().Split(Environment.NewLine);
+
+            Assert.Equal("Type:,Film,WaferID:,W01,LotID:,,Sigma (Å):,,Max Layer:,", lines[1]);
+        }
+
+        private class DoubleComparer : IEqualityComparer<double>
+        {
+            public bool Equals(double x, double y) => Math.Abs(x - y) < 1e-9;
+
+            public int GetHashCode(double obj) => 0;
+        }
+    }
+}
