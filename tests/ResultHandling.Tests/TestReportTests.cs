@@ -62,6 +62,31 @@ namespace ResultHandling.Tests
             Assert.Equal("Type:,Film,WaferID:,W01,LotID:,,Sigma (Å):,,Max Layer:,", lines[1]);
         }
 
+        [Fact]
+        public void TryParseCsvString_ReadsBackWhatToCsvWrites()
+        {
+            var report = NewReport();
+
+            Assert.True(TestReport.TryParseCsvString(report.ToCsv(), out var parsed));
+
+            Assert.Equal("RCP1", parsed.RecipeName);
+            Assert.Equal(ResultStatus.Failed, parsed.Status);
+            Assert.Equal(report.Start, parsed.Start);
+            Assert.Equal(report.End, parsed.End);
+            Assert.Equal(2, parsed.ResultCollection.Count);
+            var films = parsed.ResultCollection.Cast<CxFilmTestResult>().ToList();
+            Assert.Equal(new[] { "1—1", "2—1" }, films.Select(x => x.Sequence));
+            Assert.Equal(new[] { 1000.0, 1100.0 }, films.Select(x => x.Thickness[0]));
+            Assert.Equal(new[] { 250.0, 260.0 }, films.Select(x => x.Thickness[1]));
+        }
+
+        [Fact]
+        public void TryParseCsvString_WithValueThatCannotBeConverted_ReturnsFalse()
+        {
+            Assert.False(TestReport.TryParseCsvString("Status:,Unknown" + Environment.NewLine, out var parsed));
+            Assert.Null(parsed);
+        }
+
         private class DoubleComparer : IEqualityComparer<double>
         {
             public bool Equals(double x, double y) => Math.Abs(x - y) < 1e-9;

@@ -428,7 +428,7 @@ namespace TALTALOR.Common.ResultHandling
                 var displayName = propertyInfo.GetCustomAttribute<DisplayAttribute>()?.Name;
                 if ((displayName != null) && propertyInfo.CanWrite)
                 {
-                    displayNamePropertyNameDic.Add(displayName, name);
+                    displayNamePropertyNameDic[displayName] = name;
                 }
             }
 
@@ -501,7 +501,8 @@ namespace TALTALOR.Common.ResultHandling
                         }
                         else
                         {
-                            // We have values in the csv to add as CxTestResults
+                            // We have values in the csv to add as CxTestResults, up to the blank line that ends them
+                            if (string.IsNullOrEmpty(line)) break;
                             var valueslList = line.Split(new[] {','}).ToList();
                             var testResult = new CxTestResult();
                             for (int i = 0; i < valueslList.Count; i++)
