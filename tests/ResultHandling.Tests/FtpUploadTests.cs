@@ -123,6 +123,31 @@ namespace ResultHandling.Tests
         }
 
         [Fact]
+        public void ToFtpHost_WithShortLotIDAndWaferID_UploadsUnderNoDataDirectories()
+        {
+            ConfigureUpload("true", "/short");
+            SetVariables(("WaferID", "W7"), ("LotID", "LOT1"));
+
+            new TestReport().ToFtpHost(Csv, false);
+
+            Assert.Matches(@"NoDataNANNAN_W7_\d{14}\.csv$", Directory.GetFiles(ServerPath("short", "P100", "NoData", "NAN", "NAN", "W7")).Single());
+        }
+
+        [Fact]
+        public void ToFtpHost_WhenTheServerCannotBeReached_LeavesNoLocalFiles()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int closedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Configure("System.FTPServer.NeedToUpload=true", "System.FTPServer.IP=127.0.0.1:" + closedPort);
+
+            new TestReport().ToFtpHost(Csv, false);
+
+            Assert.False(LocalFilesLeft("ABCDEF123456_XY_"));
+        }
+
+        [Fact]
         public void ToFtpHost_WhenNotAskedTo_UploadsNothing()
         {
             ConfigureUpload("false", "/off");
