@@ -21,11 +21,7 @@ namespace ResultHandling.Tests
 
         public FtpServer()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-
+            Port = FreePort();
             Root = Directory.CreateTempSubdirectory("ftproot").FullName;
             mProcess = Process.Start(new ProcessStartInfo("/usr/bin/python3",
                 $"-m pyftpdlib -i 127.0.0.1 -p {Port} -w -d {Root} -u {UserName} -P {Password}")
@@ -51,6 +47,16 @@ namespace ResultHandling.Tests
         }
 
         public int Port { get; }
+
+        /// <summary>A port of 127.0.0.1 that nothing listens on.</summary>
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
 
         public string Root { get; }
 
@@ -136,11 +142,7 @@ namespace ResultHandling.Tests
         [Fact]
         public void ToFtpHost_WhenTheServerCannotBeReached_LeavesNoLocalFiles()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int closedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            Configure("System.FTPServer.NeedToUpload=true", "System.FTPServer.IP=127.0.0.1:" + closedPort);
+            Configure("System.FTPServer.NeedToUpload=true", "System.FTPServer.IP=127.0.0.1:" + FtpServer.FreePort());
 
             new TestReport().ToFtpHost(Csv, false);
 
