@@ -1,4 +1,5 @@
 using Cimetrix.Value;
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -81,6 +82,12 @@ namespace ResultHandling.Tests
 
             results.SaveTotalReportToCSV();
             var csv = File.ReadAllLines(Directory.GetFiles(Global.FilmResultDirectory, "*.csv").Single());
+            var wafer = csv[1].Split(',');
+            Assert.Equal(new[] { "WaferID:", "W01", "LotID:", "LOT1" }, wafer.Skip(2).Take(4));
+            var times = csv[2].Split(',');
+            DateTime start = DateTime.Parse(times[5]), end = DateTime.Parse(times[7]);
+            Assert.True(start <= end);
+            Assert.Equal(new[] { DateTime.Today, DateTime.Today }, new[] { start.Date, end.Date });
             var header = csv[4].Split(',').ToList();
             var rows = csv.Skip(5).Take(3).Select(x => x.Split(',')).ToList();
             Assert.Equal(new[] { "1—1", "2—1", "3—1" }, rows.Select(x => x[0]));

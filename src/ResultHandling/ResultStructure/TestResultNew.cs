@@ -14,6 +14,7 @@ namespace TALTALOR.Common.ResultHandling
     {
         private Dictionary<string, List<ResultClass>> Result;
         private IResultInterface.DataType mEndType = IResultInterface.DataType.Thickness;
+        private DateTime mStartTime = DateTime.Now;
         public TestResultNew()
         {
             Result = new Dictionary<string, List<ResultClass>>();
@@ -82,11 +83,15 @@ namespace TALTALOR.Common.ResultHandling
         {
             TestReport report = new TestReport
             {
+                WaferID = (string)Global.DVMap["WaferID"].Value,
+                LotID = (string)Global.DVMap["LotID"].Value,
                 ResultCollection = GetResultCollection(),
                 WaveLength = new List<double>(),
                 N = new List<double>(),
                 K = new List<double>()
             };
+            report.SetStartDateTime(mStartTime);
+            report.SetEndDateTime(DateTime.Now);
             Directory.CreateDirectory(Global.FilmResultDirectory);
             File.WriteAllText(Global.FilmResultDirectory + DateTime.Now.ToString(Global.DateStringFormat) + ".csv", report.ToCsv());
         }
