@@ -514,8 +514,7 @@ namespace TALTALOR.Common.ResultHandling
                 foreach (var item in srcIndex)
                 {
                     List<int> value1 = new List<int>();
-                    value1.Add(item.Value.Min());
-                    value1.Add(item.Value.Count());
+                    value1.AddRange(item.Value);
                     dstIdnex.Add(item.Key, value1);
                 }
 
@@ -524,15 +523,15 @@ namespace TALTALOR.Common.ResultHandling
                     List<LValue> list2 = new List<LValue>();
                     var value2 = new List<object>();
 
-                    foreach (var item1 in this.Sequence.GetRange(item.Value[0] , item.Value[1]))
+                    foreach (var item1 in GetPadValues(this.Sequence, item.Value))
                         value2.Add(item1.Replace('—', '-'));
                     AddParaToReport("Sequence", value2, list2);
 
-                    foreach (var item1 in this.X.GetRange(item.Value[0], item.Value[1]))
+                    foreach (var item1 in GetPadValues(this.X, item.Value))
                         value2.Add(item1);
                     AddParaToReport("X", value2, list2);
 
-                    var X = ResultCollection.AsEnumerable().Select(x => GetResultValue("MeanX", x)).ToList().GetRange(item.Value[0], item.Value[1]);
+                    var X = GetPadValues(ResultCollection.AsEnumerable().Select(x => GetResultValue("MeanX", x)).ToList(), item.Value);
                     var maxX = X.Max();
                     value2.Add(maxX);
                     AddParaToReport("Max(X)", value2, list2);
@@ -545,7 +544,7 @@ namespace TALTALOR.Common.ResultHandling
                     var rangeX = maxX - minX;
                     value2.Add(rangeX);
                     AddParaToReport("Range(X)", value2, list2);
-                    var stdX = MathLib.CalculateStdDev(this.X.GetRange(item.Value[0], item.Value[1]));
+                    var stdX = MathLib.CalculateStdDev(GetPadValues(this.X, item.Value));
                     value2.Add(stdX);
                     AddParaToReport("StdD(X)", value2, list2);
                     var StdXpct = stdX / avgX;
@@ -556,10 +555,10 @@ namespace TALTALOR.Common.ResultHandling
                     AddParaToReport("%NonU(X)", value2, list2);
 
 
-                    foreach (var item1 in this.Y.GetRange(item.Value[0], item.Value[1]))
+                    foreach (var item1 in GetPadValues(this.Y, item.Value))
                         value2.Add(item1);
                     AddParaToReport("Y", value2, list2);
-                    var Y = ResultCollection.AsEnumerable().Select(x => GetResultValue("MeanY", x)).ToList().GetRange(item.Value[0], item.Value[1]);
+                    var Y = GetPadValues(ResultCollection.AsEnumerable().Select(x => GetResultValue("MeanY", x)).ToList(), item.Value);
                     var maxY = Y.Max();
                     value2.Add(maxY);
                     AddParaToReport("Max(Y)", value2, list2);
@@ -572,7 +571,7 @@ namespace TALTALOR.Common.ResultHandling
                     var rangeY = maxY - minY;
                     value2.Add(rangeY);
                     AddParaToReport("Range(Y)", value2, list2);
-                    var stdY = MathLib.CalculateStdDev(this.Y.GetRange(item.Value[0], item.Value[1]));
+                    var stdY = MathLib.CalculateStdDev(GetPadValues(this.Y, item.Value));
                     value2.Add(stdY);
                     AddParaToReport("StdD(Y)", value2, list2);
                     var StdXpcY = stdY / avgY;
@@ -582,10 +581,10 @@ namespace TALTALOR.Common.ResultHandling
                     value2.Add(nonuY);
                     AddParaToReport("%NonU(Y)", value2, list2);
 
-                    foreach (var item1 in this.R.GetRange(item.Value[0], item.Value[1]))
+                    foreach (var item1 in GetPadValues(this.R, item.Value))
                         value2.Add(item1);
                     AddParaToReport("R", value2, list2);
-                    var R = ResultCollection.AsEnumerable().Select(x => GetResultValue("R", x)).ToList().GetRange(item.Value[0], item.Value[1]);
+                    var R = GetPadValues(ResultCollection.AsEnumerable().Select(x => GetResultValue("R", x)).ToList(), item.Value);
                     var maxR = R.Max();
                     value2.Add(maxR);
                     AddParaToReport("Max(R)", value2, list2);
@@ -598,7 +597,7 @@ namespace TALTALOR.Common.ResultHandling
                     var rangeR = maxR - minR;
                     value2.Add(rangeR);
                     AddParaToReport("Range(R)", value2, list2);
-                    var stdR = MathLib.CalculateStdDev(this.R.GetRange(item.Value[0], item.Value[1]));
+                    var stdR = MathLib.CalculateStdDev(GetPadValues(this.R, item.Value));
                     value2.Add(stdR);
                     AddParaToReport("StdD(R)", value2, list2);
                     var StdXpR = stdR / avgR;
@@ -611,7 +610,7 @@ namespace TALTALOR.Common.ResultHandling
                     for (int i = 0; i < thicknessName.Count; i++)
                     {
                         var Name = thicknessName[i];
-                        var rateval = resultVale[i].GetRange(item.Value[0], item.Value[1]);
+                        var rateval = GetPadValues(resultVale[i], item.Value);
 
                         if (rateval.All(f => f == 0))
                         {
@@ -652,18 +651,18 @@ namespace TALTALOR.Common.ResultHandling
 
                     foreach (var item1 in NKListDic.Keys)
                     {
-                        foreach (var val in NKListDic[item1].GetRange(item.Value[0], item.Value[1]))
+                        foreach (var val in GetPadValues(NKListDic[item1], item.Value))
                         {
                             value2.Add(val);
                         }
                         AddParaToReport(item1, value2, list2);
 
                         var ValueList = new List<double>();
-                        ValueList = NKListDic[item1].GetRange(item.Value[0], item.Value[1]);
+                        ValueList = GetPadValues(NKListDic[item1], item.Value);
 
                         if (ValueList.All(f => f == 0))
                         {
-                            break;
+                            continue;
                         }
 
                         string Name = item1;
@@ -692,10 +691,10 @@ namespace TALTALOR.Common.ResultHandling
                         AddParaToReport("%NonU(" + Name + ")", value2, list2);
                     }
 
-                    foreach (var item1 in this.GOF.GetRange(item.Value[0], item.Value[1]))
+                    foreach (var item1 in GetPadValues(this.GOF, item.Value))
                         value2.Add(item1);
                     AddParaToReport("NGOF", value2, list2);
-                    var GOF = ResultCollection.AsEnumerable().Select(x => GetResultValue("GOF", x)).ToList().GetRange(item.Value[0], item.Value[1]);
+                    var GOF = GetPadValues(ResultCollection.AsEnumerable().Select(x => GetResultValue("GOF", x)).ToList(), item.Value);
                     var maxGOF = GOF.Max();
                     value2.Add(maxGOF);
                     AddParaToReport("Max(NGOF)", value2, list2);
@@ -708,7 +707,7 @@ namespace TALTALOR.Common.ResultHandling
                     var rangeGOF = maxGOF - minGOF;
                     value2.Add(rangeGOF);
                     AddParaToReport("Range(NGOF)", value2, list2);
-                    var stdGOF = MathLib.CalculateStdDev(this.GOF.GetRange(item.Value[0], item.Value[1]));
+                    var stdGOF = MathLib.CalculateStdDev(GetPadValues(this.GOF, item.Value));
                     value2.Add(stdGOF);
                     AddParaToReport("StdD(NGOF)", value2, list2);
                     var StdXpGOF = stdGOF / avgGOF;
@@ -718,10 +717,10 @@ namespace TALTALOR.Common.ResultHandling
                     value2.Add(nonuGOF);
                     AddParaToReport("%NonU(NGOF)", value2, list2);
 
-                    foreach (var item1 in this.MSE.GetRange(item.Value[0], item.Value[1]))
+                    foreach (var item1 in GetPadValues(this.MSE, item.Value))
                         value2.Add(item1);
                     AddParaToReport("MSE", value2, list2);
-                    var MSE = ResultCollection.AsEnumerable().Select(x => GetResultValue("MSE", x)).ToList().GetRange(item.Value[0], item.Value[1]);
+                    var MSE = GetPadValues(ResultCollection.AsEnumerable().Select(x => GetResultValue("MSE", x)).ToList(), item.Value);
                     var maxMSE = MSE.Max();
                     value2.Add(maxMSE);
                     AddParaToReport("Max(MSE)", value2, list2);
@@ -734,7 +733,7 @@ namespace TALTALOR.Common.ResultHandling
                     var rangeMSE = maxMSE - minMSE;
                     value2.Add(rangeMSE);
                     AddParaToReport("Range(MSE)", value2, list2);
-                    var stdMSE = MathLib.CalculateStdDev(this.MSE.GetRange(item.Value[0], item.Value[1]));
+                    var stdMSE = MathLib.CalculateStdDev(GetPadValues(this.MSE, item.Value));
                     value2.Add(stdMSE);
                     AddParaToReport("StdD(MSE)", value2, list2);
                     var StdXMSE = stdMSE / avgMSE;
@@ -745,10 +744,10 @@ namespace TALTALOR.Common.ResultHandling
                     AddParaToReport("%NonU(MSE)", value2, list2);
 
 
-                    foreach (var item1 in this.Z.GetRange(item.Value[0], item.Value[1]))
+                    foreach (var item1 in GetPadValues(this.Z, item.Value))
                         value2.Add(item1);
                     AddParaToReport("Z", value2, list2);
-                    var Z = ResultCollection.AsEnumerable().Select(x => GetResultValue("Z", x)).ToList().GetRange(item.Value[0], item.Value[1]);
+                    var Z = GetPadValues(ResultCollection.AsEnumerable().Select(x => GetResultValue("Z", x)).ToList(), item.Value);
                     var maxZ = Z.Max();
                     value2.Add(maxZ);
                     AddParaToReport("Max(Z)", value2, list2);
@@ -761,7 +760,7 @@ namespace TALTALOR.Common.ResultHandling
                     var rangeZ = maxZ - minZ;
                     value2.Add(rangeZ);
                     AddParaToReport("Range(Z)", value2, list2);
-                    var stdZ = MathLib.CalculateStdDev(this.Z.GetRange(item.Value[0], item.Value[1]));
+                    var stdZ = MathLib.CalculateStdDev(GetPadValues(this.Z, item.Value));
                     value2.Add(stdZ);
                     AddParaToReport("StdD(Z)", value2, list2);
                     var StdXpZ = stdZ / avgZ;
@@ -771,10 +770,10 @@ namespace TALTALOR.Common.ResultHandling
                     value2.Add(nonuZ);
                     AddParaToReport("%NonU(Z)", value2, list2);
 
-                    foreach (var item1 in this.FLSZ.GetRange(item.Value[0], item.Value[1]))
+                    foreach (var item1 in GetPadValues(this.FLSZ, item.Value))
                         value2.Add(item1);
                     AddParaToReport("FLSZ", value2, list2);
-                    var FLSZ = this.FLSZ.GetRange(item.Value[0], item.Value[1]).Select(item1 => item1);
+                    var FLSZ = GetPadValues(this.FLSZ, item.Value).Select(item1 => item1);
                     var maxFLSZ = FLSZ.Max();
                     value2.Add(maxFLSZ);
                     AddParaToReport("Max(FLSZ)", value2, list2);
@@ -1821,6 +1820,12 @@ namespace TALTALOR.Common.ResultHandling
             return dictionary;
         }
 
+        /// <summary>A pad's values: those at its points' indexes.</summary>
+        private static List<T> GetPadValues<T>(List<T> values, List<int> padIndexes)
+        {
+            return padIndexes.Select(x => values[x]).ToList();
+        }
+
         private void AddParaToReport(string name, List<object> value, List<LValue> list)
         {
             var ret = new List<CxValue>();
@@ -1876,7 +1881,7 @@ namespace TALTALOR.Common.ResultHandling
                             AddParaData(ref value);
                         }
                     }
-                    else if (paraname.Substring(0, 1) == "T")
+                    else if (paraname.Substring(0, 1) == "T" && paraname != "TotalPoint")
                     {
                         value.Add("Angstrom");
                         if (mStageType == MachineSeries.LONGEN)

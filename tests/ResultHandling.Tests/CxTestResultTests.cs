@@ -64,8 +64,30 @@ namespace ResultHandling.Tests
             Assert.Equal(1000, result.Thickness[0]);
             Assert.Equal(250, result.Thickness[1]);
             Assert.Equal(2, result.LayerCount);
-            Assert.Equal(1000.0, result.AdditionalParameters["T1"]);
-            Assert.Equal(250.0, result.AdditionalParameters["T2"]);
+            Assert.Equal(1000.0, result.AdditionalParameters["Thickness1(Å)"]);
+            Assert.Equal(250.0, result.AdditionalParameters["Thickness2(Å)"]);
+        }
+
+        [Fact]
+        public void FilmCopies_KeepThicknessAndMeasuredParameters()
+        {
+            var film = new CxFilmTestResult { Sequence = "1—1", GOF = 0.9 };
+            film.SetThickness(0, 1000);
+            film.SetThickness(1, 250);
+            film.AdditionalParameters["Focus"] = 3;
+            film.NParametersDic["1"] = new Dictionary<string, double> { { "N1@500", 1.46 } };
+            film.KParametersDic["1"] = new Dictionary<string, double> { { "K1@500", 0.001 } };
+
+            var copy = new CxFilmTestResult((CxTestResult)film);
+            var deepCopy = film.DeepCopy();
+            film.NParametersDic["1"]["N1@500"] = 2;
+
+            Assert.Equal(new[] { 1000.0, 250.0 }, copy.Thickness.Values.Take(2));
+            Assert.Equal(new[] { 1000.0, 250.0 }, deepCopy.Thickness.Values.Take(2));
+            Assert.Equal(2, deepCopy.LayerCount);
+            Assert.Equal(3, deepCopy.AdditionalParameters["Focus"]);
+            Assert.Equal(1.46, deepCopy.NParametersDic["1"]["N1@500"]);
+            Assert.Equal(0.001, deepCopy.KParametersDic["1"]["K1@500"]);
         }
 
         [Fact]
@@ -84,7 +106,7 @@ namespace ResultHandling.Tests
 
             Assert.Equal(new[] { "1—1", "2—1" }, readBack.Select(x => x.Sequence));
             Assert.Equal(new double?[] { 1, 2 }, readBack.Select(x => x.MeanX));
-            Assert.Equal(new object[] { 100.0, 200.0 }, readBack.Select(x => x.AdditionalParameters["T1"]));
+            Assert.Equal(new object[] { 100.0, 200.0 }, readBack.Select(x => x.AdditionalParameters["Thickness1(Å)"]));
         }
 
         [Fact]
@@ -104,7 +126,7 @@ namespace ResultHandling.Tests
 
             Assert.Contains("GOFDisplayPercentage", collection.GetAllParameterNames());
             Assert.DoesNotContain("GOFDisplayPercentage", collection.GetTestReportParameterNames());
-            Assert.Contains("T1", collection.GetTestReportParameterNames());
+            Assert.Contains("Thickness1(Å)", collection.GetTestReportParameterNames());
         }
     }
 }

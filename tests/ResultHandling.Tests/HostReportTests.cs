@@ -63,17 +63,30 @@ namespace ResultHandling.Tests
         [Fact]
         public void ToReportBJ_TORVETRA_GivesOneEntryPerPad()
         {
-            var entries = Entries(NewHostReport("1—1—1", "1—1—2", "1—2—1", "1—2—2")
+            // Two cells of two pads: a pad's points are not next to each other.
+            var points = new[] { "1—1—1", "1—2—1", "2—1—1", "2—2—1" }.Select((x, i) => (CxTestResult)FilmPoint(x, i + 1, 0.5, 0.9, 100 + 10 * i)).ToList();
+            foreach (var point in points)
+            {
+                // K1@500 is 0 on every point: listed without statistics, and the coefficients after it still reported.
+                point.NParametersDic["1"] = new Dictionary<string, double> { { "N1@500", 1.46 }, { "N1@600", 1.45 } };
+                point.KParametersDic["1"] = new Dictionary<string, double> { { "K1@500", 0 }, { "K1@600", 0.001 } };
+            }
+
+            var entries = Entries(new HostReport(new CxTestResultCollection(points))
                 .ToReportBJ_TORVETRA(ThicknessNames, ThicknessValues(4), MachineSeries.CL, MeasureType.Thickness));
 
             Assert.Equal(new[] { "Thickness" }, Texts(entries["MeasureType"]));
             var pad1 = Entries(entries["PAD1"]);
             var pad2 = Entries(entries["PAD2"]);
-            Assert.Equal(new[] { "1-1-1", "1-1-2" }, Texts(pad1["Sequence"]));
-            Assert.Equal(new[] { "1-2-1", "1-2-2" }, Texts(pad2["Sequence"]));
-            Assert.Equal(new[] { "120", "130" }, Texts(pad2["T1"]));
-            Assert.Equal(125, Number(pad2["Mean(T1)"]));
-            Assert.Equal(3.5, Number(pad2["Mean(X)"]));
+            Assert.Equal(new[] { "1-1-1", "2-1-1" }, Texts(pad1["Sequence"]));
+            Assert.Equal(new[] { "1-2-1", "2-2-1" }, Texts(pad2["Sequence"]));
+            Assert.Equal(new[] { "110", "130" }, Texts(pad2["T1"]));
+            Assert.Equal(120, Number(pad2["Mean(T1)"]));
+            Assert.Equal(3, Number(pad2["Mean(X)"]));
+            Assert.Equal(new[] { "0", "0" }, Texts(pad2["K1@500"]));
+            Assert.False(pad2.ContainsKey("Max(K1@500)"));
+            Assert.Equal(new[] { "1.45", "1.45" }, Texts(pad2["N1@600"]));
+            Assert.Equal(0.001, Number(pad2["Mean(K1@600)"]), 9);
         }
 
         [Fact]

@@ -92,12 +92,12 @@ namespace ResultHandling.Tests
             var rows = csv.Skip(5).Take(3).Select(x => x.Split(',')).ToList();
             Assert.Equal(new[] { "1—1", "2—1", "3—1" }, rows.Select(x => x[0]));
             Assert.Equal(new[] { "1", "2", "3" }, rows.Select(x => x[header.IndexOf("X(mm)")]));
-            Assert.Equal(new[] { "1000", "1100", "1300" }, rows.Select(x => x[header.IndexOf("T1")]));
+            Assert.Equal(new[] { "1000", "1100", "1300" }, rows.Select(x => x[header.IndexOf("Thickness1(Å)")]));
             Assert.Equal("", csv[8]);
 
             var total = TotalResult(results);
             Assert.Equal(new[] { "1—1", "2—1", "3—1" }, total.Select(x => x.Sequence));
-            Assert.Equal(new object[] { 1000.0, 1100.0, 1300.0 }, total.Select(x => x.AdditionalParameters["T1"]));
+            Assert.Equal(new object[] { 1000.0, 1100.0, 1300.0 }, total.Select(x => x.AdditionalParameters["Thickness1(Å)"]));
 
             results.SendTotalReportToHost();
             var totalReport = Entries((LValue)Global.DVMap["TotalReport"].Value);
@@ -108,7 +108,7 @@ namespace ResultHandling.Tests
             var singlePoint = (LValue)Global.DVMap["SinglePointResult"].Value;
             var single = CxTestResult.GetCxTestResult((LValue)singlePoint.Value[0], (LValue)singlePoint.Value[1]);
             Assert.Equal("2—1", single.Sequence);
-            Assert.Equal(1100.0, single.AdditionalParameters["T1"]);
+            Assert.Equal(1100.0, single.AdditionalParameters["Thickness1(Å)"]);
             var singleReport = Entries((LValue)Global.DVMap["SinglePointReport"].Value);
             Assert.Equal(1, Number(singleReport["TotalPoint"]));
             Assert.Equal(new[] { "1100" }, Texts(singleReport["T1"]));

@@ -53,6 +53,20 @@ namespace ResultHandling.Tests
         }
 
         [Fact]
+        public void ToCsv_ResultWithoutAdditionalParameters_KeepsItsValuesUnderTheirColumns()
+        {
+            var report = NewReport();
+            report.ResultCollection.Add(new CxTestResult { Sequence = "3—1", Intensity = 7 });
+
+            var lines = report.ToCsv().Split(Environment.NewLine);
+
+            var header = lines[4].Split(',');
+            var row = lines[7].Split(',');
+            Assert.Equal(header.Length, row.Length);
+            Assert.Equal("7", row[Array.IndexOf(header, "Intensity")]);
+        }
+
+        [Fact]
         public void ToCsv_ForKMSyvotix_AddsMaxLayer()
         {
             Configure("System.Customer=KM_SYVOTIX");
@@ -66,6 +80,9 @@ namespace ResultHandling.Tests
         public void TryParseCsvString_ReadsBackWhatToCsvWrites()
         {
             var report = NewReport();
+            report.WaveLength = new List<double> { 500, 600 };
+            report.N = new List<double> { 1.46, 1.45 };
+            report.K = new List<double> { 0, 0.001 };
 
             Assert.True(TestReport.TryParseCsvString(report.ToCsv(), out var parsed));
 
@@ -73,6 +90,9 @@ namespace ResultHandling.Tests
             Assert.Equal(ResultStatus.Failed, parsed.Status);
             Assert.Equal(report.Start, parsed.Start);
             Assert.Equal(report.End, parsed.End);
+            Assert.Equal(new[] { 500.0, 600.0 }, parsed.WaveLength);
+            Assert.Equal(new[] { 1.46, 1.45 }, parsed.N);
+            Assert.Equal(new[] { 0, 0.001 }, parsed.K);
             Assert.Equal(2, parsed.ResultCollection.Count);
             var films = parsed.ResultCollection.Cast<CxFilmTestResult>().ToList();
             Assert.Equal(new[] { "1—1", "2—1" }, films.Select(x => x.Sequence));

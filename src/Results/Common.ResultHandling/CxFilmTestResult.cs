@@ -86,6 +86,8 @@ namespace TALTALOR.Common.ResultHandling
             R = result.R;
             WSSystemCordRz = result.Rz;
             Z = result.Z;
+            RecipeName = result.RecipeName;
+            RecipeType = result.RecipeType;
 
             ZFS = result.ZFS;
 
@@ -213,7 +215,7 @@ namespace TALTALOR.Common.ResultHandling
 
         public CxFilmTestResult DeepCopy()
         {
-            return new CxFilmTestResult 
+            var copy = new CxFilmTestResult 
             {
                 WSSensorY = WSSensorY,
                 WSSensorX = WSSensorX,
@@ -254,8 +256,14 @@ namespace TALTALOR.Common.ResultHandling
                 Y = Y,
                 Z = Z,
                 Time = Time,
-                Temperature = Temperature
+                Temperature = Temperature,
+                AdditionalParameters = new Dictionary<string, object>(AdditionalParameters),
+                NParametersDic = NParametersDic.ToDictionary(x => x.Key, x => new Dictionary<string, double>(x.Value)),
+                KParametersDic = KParametersDic.ToDictionary(x => x.Key, x => new Dictionary<string, double>(x.Value))
             };
+            for (int i = 0; i < LayerCount; i++)
+                copy.SetThickness(i, Thickness[i], false);
+            return copy;
         }
 
         public CxFilmTestResult GetEmptyMessage()
@@ -340,7 +348,7 @@ namespace TALTALOR.Common.ResultHandling
 
         string GetThicknessString(int index)
         {
-            return $"T{index + 1}";
+            return $"{THICKNESSSUBSTRING}{index + 1}(Å)";
         }
 
         public string GetThicknessNString(int index, int waveLength)

@@ -493,6 +493,14 @@ namespace TALTALOR.Common.ResultHandling
                                             ? displayPropertyForTestReport[name]
                                             : name;
                                         var propertyInfo = typeof(TestReport).GetProperty(propertyName);
+                                        if (propertyInfo.PropertyType == typeof(List<double>))
+                                        {
+                                            // WaveLength, N and K come once a wavelength: add each value to its list.
+                                            var list = (List<double>)propertyInfo.GetValue(result) ?? new List<double>();
+                                            list.Add(double.Parse(value));
+                                            propertyInfo.SetValue(result, list);
+                                            continue;
+                                        }
                                         var convertedValue = ConvertStringValue(propertyName, typeof(TestReport), value);
                                         if (propertyInfo.CanWrite) propertyInfo.SetValue(result, convertedValue);
                                     }
@@ -739,7 +747,7 @@ namespace TALTALOR.Common.ResultHandling
             var tempKPara = testResult.KParametersDic;
 
             List<string> stringValueList = new List<string>();
-            if (additionalPara == null || additionalPara.Count == 0)
+            if (additionalPara == null)
             {
                 return stringValueList;
             }

@@ -135,7 +135,7 @@ namespace TALTALOR.Common.ResultHandling
 
             set
             {
-                this.GOF = DecimalValue(value.Value, nGOF);
+                this.GOF = value.HasValue ? DecimalValue(value.Value, nGOF) : (double?)null;
             }
         }
 
@@ -152,7 +152,7 @@ namespace TALTALOR.Common.ResultHandling
 
             set
             {
-                this.GOF = DecimalValue(value.Value, nGOF);
+                this.GOF = value.HasValue ? DecimalValue(value.Value, nGOF) : (double?)null;
             }
         }
 
