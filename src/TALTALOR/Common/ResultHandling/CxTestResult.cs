@@ -36,9 +36,7 @@ namespace TALTALOR.Common.ResultHandling
 
         private double DecimalValue(double value, int nGOF)
         {
-            string stringN = string.Empty;
-
-            stringN = "1";
+            string stringN = "1";
 
             for (int i = 0; i < nGOF; i++)
             {
@@ -321,7 +319,6 @@ namespace TALTALOR.Common.ResultHandling
 
         public Dictionary<string, string> GetCxValueAsFormattedStringDictionary(LValue parameterNames, LValue parameterValues)
         {
-            var item = new CxTestResult();
             var results = new Dictionary<string, string>();
             int nameCount = parameterNames.Value.Count;
             int valueCount = parameterValues.Value.Count;

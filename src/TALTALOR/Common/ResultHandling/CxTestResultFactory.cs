@@ -25,8 +25,7 @@ namespace TALTALOR.Common.ResultHandling
             if (namesCount != valuesCount) throw new InvalidOperationException("Number of parameter names and values do not match");
 
             CxValueDictionary = new Dictionary<string, CxValue>();
-            int i;
-            for (i = 0; i < namesCount; i++)
+            for (int i = 0; i < namesCount; i++)
             {
                 var name = parameterNames.Value[i];
                 if (name.ValueType == CxValueType.String)
@@ -35,10 +34,10 @@ namespace TALTALOR.Common.ResultHandling
                 }
             }
 
-            var IncludedPropertyInfos = result.GetCxPropertyInfo().ToList();
+            var includedPropertyInfos = result.GetCxPropertyInfo().ToList();
             foreach (KeyValuePair<String, CxValue> item in CxValueDictionary)
             {
-                PropertyInfo propertyInfo = IncludedPropertyInfos.SingleOrDefault(x => x.Name == item.Key);
+                PropertyInfo propertyInfo = includedPropertyInfos.SingleOrDefault(x => x.Name == item.Key);
                 if (propertyInfo != null && propertyInfo.CanWrite)
                 {
                     try

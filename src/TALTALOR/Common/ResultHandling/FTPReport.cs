@@ -58,7 +58,7 @@ namespace TALTALOR.Common.ResultHandling
                     {
                         SaveFileTemp(ref fileName, ref dummyName, ref fileDirectory, ref dummyDirectory);
                     }
-                    UploadToFTFServer(fileName, dummyName, fileDirectory, dummyDirectory);
+                    UploadToFTPServer(fileName, dummyName, fileDirectory, dummyDirectory);
                 }
             }
             catch (Exception ex)
@@ -102,7 +102,7 @@ namespace TALTALOR.Common.ResultHandling
                 Log.WriteIfEnabled(LogCategory.Info, _source, ex.Message);
             }
         }
-        private void UploadToFTFServer(string fileName, string dummyName, string fileDirectory, string dummyDirectroy)
+        private void UploadToFTPServer(string fileName, string dummyName, string fileDirectory, string dummyDirectory)
         {
             try
             {
@@ -113,7 +113,7 @@ namespace TALTALOR.Common.ResultHandling
                 Log.Write(LogCategory.Debug, _source, "IP :" + _FTPServerIP + ", RootDirectory : " + _FTPServerRootDirectory);
                 FTPHelper ftp = new FTPHelper(_FTPServerIP, _userName, _password);
                 ftp.FtpUpload(fileName, fileDirectory);
-                ftp.FtpUpload(dummyName, dummyDirectroy);
+                ftp.FtpUpload(dummyName, dummyDirectory);
             }
             catch (Exception ex)
             {

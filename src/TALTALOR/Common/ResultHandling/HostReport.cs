@@ -329,8 +329,7 @@ namespace TALTALOR.Common.ResultHandling
                         }
                         AddParaToReport(item, value, list);
 
-                        var ValueList = new List<double>();
-                        ValueList = NKListDic[item];
+                        var ValueList = NKListDic[item];
                         string Name = item;
 
 
@@ -657,8 +656,7 @@ namespace TALTALOR.Common.ResultHandling
                         }
                         AddParaToReport(item1, value2, list2);
 
-                        var ValueList = new List<double>();
-                        ValueList = GetPadValues(NKListDic[item1], item.Value);
+                        var ValueList = GetPadValues(NKListDic[item1], item.Value);
 
                         if (ValueList.All(f => f == 0))
                         {
@@ -1960,10 +1958,8 @@ namespace TALTALOR.Common.ResultHandling
         private string GetResultValueString(string propertyNames, CxTestResult result)
         {
             var classType = result.GetType();
-            string s = "";
             var propertyInfo = classType.GetProperty(propertyNames);
-            s = GetValueString(propertyInfo, result);
-            return s;
+            return GetValueString(propertyInfo, result);
         }
 
         private double GetResultValue(string propertyNames, CxTestResult result)
@@ -1972,8 +1968,8 @@ namespace TALTALOR.Common.ResultHandling
             {
                 var classType = result.GetType();
                 var propertyInfo = classType.GetProperty(propertyNames);
-                var gopf = propertyInfo.GetValue(result);
-                return (double)gopf;
+                var value = propertyInfo.GetValue(result);
+                return (double)value;
             }
             catch (Exception)
             {

@@ -264,12 +264,12 @@ namespace TALTALOR.Common.ResultHandling
                 {
                     for (int i = 0; i < resultCollectionStringList[0].Count; i++)
                     {
-                        List<string> getColumnlResult = new List<string>();
+                        List<string> columnResult = new List<string>();
                         for (int j = 0; j < resultCollectionStringList.Count; j++)
                         {
-                            getColumnlResult.Add(resultCollectionStringList[j][i]);
+                            columnResult.Add(resultCollectionStringList[j][i]);
                         }
-                        lResultCollectionStringList.Add(getColumnlResult);
+                        lResultCollectionStringList.Add(columnResult);
                     }
 
                     foreach (var column in lResultCollectionStringList)
@@ -335,19 +335,18 @@ namespace TALTALOR.Common.ResultHandling
         {
             try
             {
-                var type1 = result.GetType();
+                var resultType = result.GetType();
 
-                string stringValue = "";
-                var property = type1.GetProperty(propertyNames);
+                var property = resultType.GetProperty(propertyNames);
                 var value = property.GetValue(result);
                 return (double)value;
 
             }
             catch (Exception)
             {
-                var type1 = result.GetType();
+                var resultType = result.GetType();
 
-                var property = type1.GetProperty(propertyNames);
+                var property = resultType.GetProperty(propertyNames);
                 var value = property.GetValue(result);
                 try
                 {
@@ -511,11 +510,11 @@ namespace TALTALOR.Common.ResultHandling
                         {
                             // We have values in the csv to add as CxTestResults, up to the blank line that ends them
                             if (string.IsNullOrEmpty(line)) break;
-                            var valueslList = line.Split(new[] {','}).ToList();
+                            var valuesList = line.Split(new[] {','}).ToList();
                             var testResult = new CxTestResult();
-                            for (int i = 0; i < valueslList.Count; i++)
+                            for (int i = 0; i < valuesList.Count; i++)
                             {
-                                if (string.IsNullOrEmpty(valueslList[i])) continue;
+                                if (string.IsNullOrEmpty(valuesList[i])) continue;
 
                                 // Obtain the name of the Property associated with the column name
                                 var propName = propertiesList[i]; // headers
@@ -528,20 +527,20 @@ namespace TALTALOR.Common.ResultHandling
                                 if (propertyInfo != null)
                                 {
                                     // Found the standard property, so convert and set it
-                                    var convertedValue = ConvertStringValue(propertyName, typeof(CxTestResult), valueslList[i]);
+                                    var convertedValue = ConvertStringValue(propertyName, typeof(CxTestResult), valuesList[i]);
                                     if (propertyInfo.CanWrite) propertyInfo.SetValue(testResult, convertedValue);
                                 }
                                 else
                                 {
                                     // Not a standard property, add to Additional Parameters dictionary
                                     var cnvValue = 0.0;
-                                    if (double.TryParse(valueslList[i], out cnvValue))
+                                    if (double.TryParse(valuesList[i], out cnvValue))
                                     {
                                         testResult.AdditionalParameters.Add(propName, cnvValue);
                                     }
                                     else
                                     {
-                                        testResult.AdditionalParameters.Add(propName, valueslList[i]);
+                                        testResult.AdditionalParameters.Add(propName, valuesList[i]);
                                     }
                                 }
                             }
@@ -639,12 +638,12 @@ namespace TALTALOR.Common.ResultHandling
                 {
                     for (int i = 0; i < resultCollectionStringList[0].Count; i++)
                     {
-                        List<string> getColumnlResult = new List<string>();
+                        List<string> columnResult = new List<string>();
                         for (int j = 0; j < resultCollectionStringList.Count; j++)
                         {
-                            getColumnlResult.Add(resultCollectionStringList[j][i]);
+                            columnResult.Add(resultCollectionStringList[j][i]);
                         }
-                        lResultCollectionStringList.Add(getColumnlResult);
+                        lResultCollectionStringList.Add(columnResult);
                     }
 
                     foreach (var column in lResultCollectionStringList)
@@ -719,12 +718,12 @@ namespace TALTALOR.Common.ResultHandling
 
         private static List<string> GetResultValueStrings(IEnumerable<string> propertyNames, CxTestResult result)
         {
-            var type1 = result.GetType();
+            var resultType = result.GetType();
             List<string> stringValueList = new List<string>();
 
             foreach (var propertyName in propertyNames)
             {
-                var property = type1.GetProperty(propertyName);
+                var property = resultType.GetProperty(propertyName);
                 if (property == null)
                 {
                     stringValueList.Add("");

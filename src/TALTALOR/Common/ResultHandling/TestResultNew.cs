@@ -19,12 +19,11 @@ namespace TALTALOR.Common.ResultHandling
         {
             Result = new Dictionary<string, List<ResultClass>>();
 
-            for (int i = 1; i < 34 ; i++)
+            for (int i = 1; i < (int)IResultInterface.DataType.Max; i++)
             {
                 if (Enum.IsDefined(typeof(IResultInterface.DataType), i))
                 {
-                    List<ResultClass> temp = new List<ResultClass>();
-                    Result.Add(((IResultInterface.DataType)Enum.ToObject(typeof(IResultInterface.DataType), i)).ToString(), temp);
+                    Result.Add(((IResultInterface.DataType)i).ToString(), new List<ResultClass>());
                 }
             }
         }
@@ -39,8 +38,7 @@ namespace TALTALOR.Common.ResultHandling
             else
             {
                 ResultClass temp = new ResultClass();
-                Type tempType = temp.GetType();
-                PropertyInfo property = tempType.GetProperty(type.ToString());
+                PropertyInfo property = typeof(ResultClass).GetProperty(type.ToString());
                 property.SetValue(temp, value, null);
 
                 Result[type.ToString()].Add(temp);
@@ -101,8 +99,7 @@ namespace TALTALOR.Common.ResultHandling
             {
                 while (pair.Value.Count < listCount)
                 {
-                    ResultClass temp = new ResultClass();
-                    pair.Value.Add(temp);
+                    pair.Value.Add(new ResultClass());
                 }
             }
         }
