@@ -329,10 +329,10 @@ namespace TALTALOR.Common.ResultHandling
 
             internal int GetIndexThicknessString(string thickness)
             {
-                var s1 = thickness.Replace(THICKNESSSUBSTRING,"");
-                var s2 = s1.Replace("(Å)", "");
+                var withoutName = thickness.Replace(THICKNESSSUBSTRING,"");
+                var number = withoutName.Replace("(Å)", "");
 
-                if(int.TryParse(s2, out int index))
+                if(int.TryParse(number, out int index))
                 {
                     return index - 1;
                 }

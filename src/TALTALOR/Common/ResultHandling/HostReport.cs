@@ -83,15 +83,15 @@ namespace TALTALOR.Common.ResultHandling
                 {
                     foreach (var Key in item.NParametersDic.Keys)
                     {
-                        var check = item.NParametersDic[Key];
-                        var checkKey = item.KParametersDic[Key];
+                        var nDic = item.NParametersDic[Key];
+                        var kDic = item.KParametersDic[Key];
 
-                        var a = check.Keys.ToArray();
-                        var b = checkKey.Keys.ToArray();
-                        for (int i = 0; i < a.Length; i++)
+                        var nKeys = nDic.Keys.ToArray();
+                        var kKeys = kDic.Keys.ToArray();
+                        for (int i = 0; i < nKeys.Length; i++)
                         {
-                            FormulaCoeNKDic.Add(a[i].ToString(), check[a[i]]);
-                            FormulaCoeNKDic.Add(b[i].ToString(), checkKey[b[i]]);
+                            FormulaCoeNKDic.Add(nKeys[i].ToString(), nDic[nKeys[i]]);
+                            FormulaCoeNKDic.Add(kKeys[i].ToString(), kDic[kKeys[i]]);
                         }
                     }
                     foreach (var key in FormulaCoeNKDic.Keys)
